@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Resources;
 using Microsoft.DirectX.Direct3D;
-using Xnfo.Util;
 using Microsoft.DirectX;
 
 namespace XnfoLauncher

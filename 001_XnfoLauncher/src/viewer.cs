@@ -61,6 +61,21 @@ public class Viewer : System.Windows.Forms.Form
     
     private bool	_active;
 
+    /// <summary>
+    /// 800x600 in a window, the primary screen in full screen.
+    /// </summary>
+    public Viewer(bool fullscreen)
+    {
+	_fullscreen = fullscreen;
+	if (_fullscreen)
+	    _backrect = Screen.PrimaryScreen.Bounds;
+	else
+	    _backrect = new Rectangle(0, 0, 800, 600);
+	presentParams = new PresentParameters();
+	InitializeComponent();
+	this.Closing += new CancelEventHandler(this.Viewer_Closing);
+    }
+
     // Create a device, set up the presentation parameters,
     // and clear the display
     public bool InitializeGraphics()

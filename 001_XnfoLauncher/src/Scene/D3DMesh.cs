@@ -57,6 +57,29 @@ namespace XnfoLauncher.Scene
 			return norm3;
 		}
 
+		/// <summary>
+		/// One normal per vertex: the normalised sum of the normals of the faces that use it.
+		/// </summary>
+		public void ComputeNormals()
+		{
+			_normals = new Vector3[_vertices.Length];
+
+			for (int i=0; i<_faces.Length; i+=3)
+			{
+				Vector3 norm = Normal(i, false);
+
+				for (int j=0; j<3; j++)
+				{
+					_normals[_faces[i+j]] += norm;
+				}
+			}
+
+			for (int i=0; i<_normals.Length; i++)
+			{
+				_normals[i] = Vector3.Normalize(_normals[i]);
+			}
+		}
+
 		public void LoadMesh(Importer imp)
 		{
 			_matrix = imp.read_matrix();

@@ -28,6 +28,76 @@ namespace XnfoLauncher.Scene
 		protected float _texel_height;
 		public EffectParticule _particule = null;
 		private Matrix[] _full_coverage_matrix;
+		/// <summary>
+		/// Position through the matrix in c0-c3; four texture coordinates, the vertex's own plus the
+		/// offsets in c4-c7.
+		/// </summary>
+		protected const string _vertex_shader_text =
+			"vs_1_1\n" +
+			"dcl_position v0\n" +
+			"dcl_texcoord v1\n" +
+			"m4x4 oPos, v0, c0\n" +
+			"add oT0, v1, c4\n" +
+			"add oT1, v1, c5\n" +
+			"add oT2, v1, c6\n" +
+			"add oT3, v1, c7\n";
+		/// <summary>
+		/// The four samples weighted by c0-c3, summed.
+		/// </summary>
+		protected const string _pixel_shader_text =
+			"ps_1_1\n" +
+			"tex t0\n" +
+			"tex t1\n" +
+			"tex t2\n" +
+			"tex t3\n" +
+			"mul r0, t0, c0\n" +
+			"mad r0, t1, c1, r0\n" +
+			"mad r0, t2, c2, r0\n" +
+			"mad r0, t3, c3, r0\n";
+		/// <summary>
+		/// On any failure the message is shown and Destroy leaves _render_ok false, so RenderGlow
+		/// draws nothing.
+		/// </summary>
+		public EffectGlow(Device device,int type)
+		{
+			try
+			{
+				Destroy();
+				_gaussian_blur = new GaussianBlur();
+				_gaussian_blur.SetFlareLook(type);
+				int size = _gaussian_blur._texture_size;
+				_glow_surface_1 = new Texture(device,size,size,1,Usage.RenderTarget,Format.A8R8G8B8,Pool.Default);
+				_glow_surface_2 = new Texture(device,size,size,1,Usage.RenderTarget,Format.A8R8G8B8,Pool.Default);
+				_glow_depth = device.CreateDepthStencilSurface(size,size,DepthFormat.D24S8,MultiSampleType.None,0,true);
+				_texel_width = 1.0f / size;
+				_texel_height = 1.0f / size;
+				CreateShaderDeclaration(device);
+				// The quad is given in clip space, so the identity matrix lays it over the whole
+				// target; v runs down the target.
+				_quad = new VertexBuffer(typeof(CustomVertex.PositionTextured),4,device,Usage.WriteOnly,CustomVertex.PositionTextured.Format,Pool.Default);
+				CustomVertex.PositionTextured[] verts = (CustomVertex.PositionTextured[]) _quad.Lock(0,LockFlags.None);
+				verts[0] = new CustomVertex.PositionTextured(-1.0f, 1.0f,0.0f,0.0f,0.0f);
+				verts[1] = new CustomVertex.PositionTextured( 1.0f, 1.0f,0.0f,1.0f,0.0f);
+				verts[2] = new CustomVertex.PositionTextured( 1.0f,-1.0f,0.0f,1.0f,1.0f);
+				verts[3] = new CustomVertex.PositionTextured(-1.0f,-1.0f,0.0f,0.0f,1.0f);
+				_quad.Unlock();
+				_full_coverage_matrix = new Matrix[] { Matrix.Identity };
+				_glow_vertex_shader = new VertexShader(device,ShaderLoader.FromString(_vertex_shader_text,null,ShaderFlags.None));
+				_glow_pixel_shader = new PixelShader(device,ShaderLoader.FromString(_pixel_shader_text,null,ShaderFlags.None));
+				pix_mult = new float[16];
+				mapping = new Vector4[4];
+				_mapping = new Vector4[4];
+				// The final composite samples with the half-texel offset alone.
+				for(int i=0;i<4;i++)
+					_mapping[i] = new Vector4(_texel_width * 0.5f,_texel_height * 0.5f,0.0f,0.0f);
+				_render_ok = true;
+			}
+			catch (System.Exception exp)
+			{
+				MessageBox.Show(exp.Message,"Error in EffectGlow::EffectGlow");
+				Destroy();
+			}
+		}
 		public void CreateShaderDeclaration(Device d3d_device)
 		{
 			VertexElement[] VertexElems = new VertexElement[] 

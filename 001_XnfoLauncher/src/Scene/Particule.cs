@@ -48,6 +48,18 @@ namespace XnfoLauncher.Scene
 			}
 		}
 		/// <summary>
+		/// (Re)starts particle i at the origin with a random direction, colour and lifetime.
+		/// </summary>
+		public void InitParticule(int i)
+		{
+			Particule p = new Particule();
+			p._pos = new Microsoft.DirectX.Vector3(0.0f,0.0f,0.0f);
+			p._dir = new Microsoft.DirectX.Vector3((float)rnd.NextDouble()-0.5f,(float)rnd.NextDouble(),(float)rnd.NextDouble()-0.5f) * 0.1f;
+			p._color = System.Drawing.Color.FromArgb(rnd.Next(256),rnd.Next(256),rnd.Next(256));
+			p._lifetime = rnd.Next(50,200);
+			_particules[i] = p;
+		}
+		/// <summary>
 		/// Steps the simulation and draws in a single call: positions move once per call, not per
 		/// unit of time.
 		/// </summary>
