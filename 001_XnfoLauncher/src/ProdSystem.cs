@@ -60,6 +60,8 @@ namespace XnfoLauncher
 				GiveProgress gp)
 		{
 			_playmode	= mode;
+			// A full path, so that File.Exists finds the archives also where the separators are mixed.
+			archdir = Path.GetFullPath(archdir);
 			_extract_start = extract_start;
 
 			_extractor.SetExtractDirectory(extractdir);
