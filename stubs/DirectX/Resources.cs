@@ -53,30 +53,28 @@ namespace Microsoft.DirectX.Direct3D
 	}
 
 	// Lock hands out the same array every time, so what is written into it stays.
-	public class VertexBuffer : Resource
+	public class GraphicsBuffer : Resource
 	{
 		internal Array _data;
-
-		public VertexBuffer( Type type, int count, Device device, Usage usage, VertexFormats format, Pool pool )
-		{
-			_data = Array.CreateInstance( type, count );
-		}
 
 		public Array Lock( int offset, LockFlags flags ) { return _data; }
 		public void Unlock() {}
 	}
 
-	public class IndexBuffer : Resource
+	public class VertexBuffer : GraphicsBuffer
 	{
-		internal Array _data;
+		public VertexBuffer( Type type, int count, Device device, Usage usage, VertexFormats format, Pool pool )
+		{
+			_data = Array.CreateInstance( type, count );
+		}
+	}
 
+	public class IndexBuffer : GraphicsBuffer
+	{
 		public IndexBuffer( Type type, int count, Device device, Usage usage, Pool pool )
 		{
 			_data = Array.CreateInstance( type, count );
 		}
-
-		public Array Lock( int offset, LockFlags flags ) { return _data; }
-		public void Unlock() {}
 	}
 
 	public struct VertexElement
