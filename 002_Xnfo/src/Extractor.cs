@@ -30,12 +30,13 @@ namespace Xnfo
 		public string GetExtractedFilename( string prodname, string archive, string filename ) {
 			string filelower = filename.ToLower();
 			
-			ZipFile z = new ICSharpCode.SharpZipLib.Zip.ZipFile( archive );
 			string dir = _extract_dir + "\\Xnfo - " + prodname;
 		
-			foreach ( ZipEntry ze in z ) {
-				if ( ze.Name.ToLower().EndsWith( filelower ) ) {
-					return GetEntryPath( dir, ze.Name );
+			using ( ZipFile z = new ICSharpCode.SharpZipLib.Zip.ZipFile( archive ) ) {
+				foreach ( ZipEntry ze in z ) {
+					if ( ze.Name.ToLower().EndsWith( filelower ) ) {
+						return GetEntryPath( dir, ze.Name );
+					}
 				}
 			}
 		
@@ -53,36 +54,34 @@ namespace Xnfo
 		}
 		
 		public void ExtractArchive( string prodname, string archive ) {
-			ZipFile z = new ICSharpCode.SharpZipLib.Zip.ZipFile( archive );
 			string dir = _extract_dir + "\\Xnfo - " + prodname;
 
 			Directory.CreateDirectory( dir );
 
-			foreach ( ZipEntry ze in z ) {
-				if ( ze.IsDirectory ) {
-					Directory.CreateDirectory( GetEntryPath( dir, ze.Name ) );
+			using ( ZipFile z = new ICSharpCode.SharpZipLib.Zip.ZipFile( archive ) ) {
+				foreach ( ZipEntry ze in z ) {
+					if ( ze.IsDirectory ) {
+						Directory.CreateDirectory( GetEntryPath( dir, ze.Name ) );
+					}
 				}
-			}
 
-			foreach ( ZipEntry ze in z ) {
-				if ( !ze.IsDirectory ) {
-					try {
-						FileStream fs = new FileStream( GetEntryPath( dir, ze.Name ), FileMode.Create, FileAccess.Write );
-						
-						Stream str = z.GetInputStream(ze);
-
-						byte[] buffer = new byte[ 1024 * 1024 ];
-						int read = 0;
-						do {
-							read = str.Read( buffer, 0, buffer.Length );
-							if ( read > 0 ) {
-								fs.Write( buffer, 0, read );
+				foreach ( ZipEntry ze in z ) {
+					if ( !ze.IsDirectory ) {
+						try {
+							using ( FileStream fs = new FileStream( GetEntryPath( dir, ze.Name ), FileMode.Create, FileAccess.Write ) )
+							using ( Stream str = z.GetInputStream(ze) ) {
+								byte[] buffer = new byte[ 1024 * 1024 ];
+								int read = 0;
+								do {
+									read = str.Read( buffer, 0, buffer.Length );
+									if ( read > 0 ) {
+										fs.Write( buffer, 0, read );
+									}
+								} while ( read > 0 );
 							}
-						} while ( read > 0 );
-
-						fs.Close();
-					} catch ( Exception e ) {
-						throw new Model.XnfoException( "Cannot extract file : " + ze.Name, e );
+						} catch ( Exception e ) {
+							throw new Model.XnfoException( "Cannot extract file : " + ze.Name, e );
+						}
 					}
 				}
 			}
@@ -94,54 +93,51 @@ namespace Xnfo
 		
 			Directory.CreateDirectory( dir );
 
-			ZipFile z = new ICSharpCode.SharpZipLib.Zip.ZipFile( archive );
-		
-			foreach ( ZipEntry ze in z ) {
-				if ( ze.IsDirectory ) {
-					Directory.CreateDirectory( GetEntryPath( dir, ze.Name ) );
+			using ( ZipFile z = new ICSharpCode.SharpZipLib.Zip.ZipFile( archive ) ) {
+				foreach ( ZipEntry ze in z ) {
+					if ( ze.IsDirectory ) {
+						Directory.CreateDirectory( GetEntryPath( dir, ze.Name ) );
+					}
 				}
-			}
 
-			ArrayList lower_filenames = new ArrayList();
-			foreach ( string fn in filenames ) {
-				lower_filenames.Add( fn.ToLower() );
-			}
-			filenames = (string[])lower_filenames.ToArray( typeof( string ) );
+				ArrayList lower_filenames = new ArrayList();
+				foreach ( string fn in filenames ) {
+					lower_filenames.Add( fn.ToLower() );
+				}
+				filenames = (string[])lower_filenames.ToArray( typeof( string ) );
 
-			ArrayList extracted_filenames = new ArrayList();
+				ArrayList extracted_filenames = new ArrayList();
 		
-			foreach ( ZipEntry ze in z ) {
-				string zefn = ze.Name.ToLower();
-				if ( !ze.IsDirectory ) {
-					foreach ( string fn in filenames ) {
-						if ( zefn.EndsWith( fn ) ) {
-							try {
-								string realname = GetEntryPath( dir, ze.Name );
-								FileStream fs = new FileStream( realname, FileMode.Create, FileAccess.Write );
-							
-								Stream str = z.GetInputStream(ze);
-							
-								byte[] buffer = new byte[ 1024 * 1024 ];
-								int read = 0;
-								do {
-									read = str.Read( buffer, 0, buffer.Length );
-									if ( read > 0 ) {
-										fs.Write( buffer, 0, read );
+				foreach ( ZipEntry ze in z ) {
+					string zefn = ze.Name.ToLower();
+					if ( !ze.IsDirectory ) {
+						foreach ( string fn in filenames ) {
+							if ( zefn.EndsWith( fn ) ) {
+								try {
+									string realname = GetEntryPath( dir, ze.Name );
+									using ( FileStream fs = new FileStream( realname, FileMode.Create, FileAccess.Write ) )
+									using ( Stream str = z.GetInputStream(ze) ) {
+										byte[] buffer = new byte[ 1024 * 1024 ];
+										int read = 0;
+										do {
+											read = str.Read( buffer, 0, buffer.Length );
+											if ( read > 0 ) {
+												fs.Write( buffer, 0, read );
+											}
+										} while ( read > 0 );
 									}
-								} while ( read > 0 );
-							
-								fs.Close();
 								
-								extracted_filenames.Add( realname );
-							} catch ( Exception e ) {
-								throw new Model.XnfoException( "Cannot extract file : " + ze.Name, e );
+									extracted_filenames.Add( realname );
+								} catch ( Exception e ) {
+									throw new Model.XnfoException( "Cannot extract file : " + ze.Name, e );
+								}
 							}
 						}
 					}
 				}
-			}
 			
-			return (string[])extracted_filenames.ToArray( typeof( string ) );
+				return (string[])extracted_filenames.ToArray( typeof( string ) );
+			}
 		}
 	}
 }

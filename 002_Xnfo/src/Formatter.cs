@@ -115,11 +115,15 @@ namespace Xnfo {
 			Production prod = GetProduction( xnfo );
 
 			if ( prod != null ) {
-				foreach ( Author auth in prod.authors ) {
-					result += auth.name.ToLower() + " - ";
+				if ( prod.authors != null ) {
+					foreach ( Author auth in prod.authors ) {
+						result += auth.name.ToLower() + " - ";
+					}
 				}
 				
-				result += prod.name.ToLower();
+				if ( prod.name != null ) {
+					result += prod.name.ToLower();
+				}
 			}
 
 			return result;

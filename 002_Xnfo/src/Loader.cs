@@ -52,22 +52,26 @@ namespace Xnfo {
 				throw new Xnfo.Model.XnfoException( "Xnfo file not found : ", e );
 			}
 
-			return FromStream( str );
+			try {
+				return FromStream( str );
+			} finally {
+				str.Close();
+			}
 		}
 
 		public XnfoDocument FromZipFile( string filename ) {
 			XnfoDocument result = null;
 			
-			ZipFile z = new ICSharpCode.SharpZipLib.Zip.ZipFile( filename );
-
-			foreach ( ZipEntry ze in z ) {
-				if ( Regex.IsMatch( ze.Name, "\\.xnfo$", RegexOptions.IgnoreCase ) ) {
-					try {
-						Stream str = z.GetInputStream( ze );
-						result = FromStream( str );
-						str.Close();
-					} catch ( Exception e ) {
-						throw new Xnfo.Model.XnfoException( "Invalid Xnfo Entry : " + ze.Name + " in Archive : " + filename, e );
+			using ( ZipFile z = new ICSharpCode.SharpZipLib.Zip.ZipFile( filename ) ) {
+				foreach ( ZipEntry ze in z ) {
+					if ( Regex.IsMatch( ze.Name, "\\.xnfo$", RegexOptions.IgnoreCase ) ) {
+						try {
+							Stream str = z.GetInputStream( ze );
+							result = FromStream( str );
+							str.Close();
+						} catch ( Exception e ) {
+							throw new Xnfo.Model.XnfoException( "Invalid Xnfo Entry : " + ze.Name + " in Archive : " + filename, e );
+						}
 					}
 				}
 			}

@@ -51,37 +51,40 @@ namespace Xnfo
         {
             try
             {
-                ZipFile file = new ZipFile( filename );
-
-                foreach(ZipEntry entry in file)
+                using ( ZipFile file = new ZipFile( filename ) )
                 {
-                    // Only entries ending in .xnfo are checked; other files in the archive are
-                    // ignored.
-                    if ( Regex.IsMatch( entry.Name, @"\.xnfo$", RegexOptions.IgnoreCase ) == false )
-                        continue;
-
-                    Stream stream = file.GetInputStream( entry );
-
-                    try {
-
-                        TestXnfoStandard( stream, XNFO_STANDARD );
-
-                        // The first stream was consumed by the XmlDocument load, so a fresh stream
-                        // is opened for the entry before handing it to the loader.
-                        stream = file.GetInputStream( entry );
-
-                        XnfoDocument xnfo = loader.FromStream( stream );
-
-                        TestXnfoDocument( xnfo );
-                        TestXnfoWellformed( xnfo );
-
-                    	stream.Close();
-
-                    }catch(Exception e)
+                    foreach(ZipEntry entry in file)
                     {
-                        throw new XnfoException("Invalid Xnfo Entry : "+entry.Name, e);
-                    }
+                        // Only entries ending in .xnfo are checked; other files in the archive are
+                        // ignored.
+                        if ( Regex.IsMatch( entry.Name, @"\.xnfo$", RegexOptions.IgnoreCase ) == false )
+                            continue;
 
+                        Stream stream = file.GetInputStream( entry );
+
+                        try {
+
+                            TestXnfoStandard( stream, XNFO_STANDARD );
+
+                            // The first stream was consumed by the XmlDocument load, so it is closed and
+                            // a fresh stream is opened for the entry before handing it to the loader.
+                            stream.Close();
+                            stream = file.GetInputStream( entry );
+
+                            XnfoDocument xnfo = loader.FromStream( stream );
+
+                            TestXnfoDocument( xnfo );
+                            TestXnfoWellformed( xnfo );
+
+                        	stream.Close();
+
+                        }catch(Exception e)
+                        {
+                            stream.Close();
+                            throw new XnfoException("Invalid Xnfo Entry : "+entry.Name, e);
+                        }
+
+                    }
                 }
 
             }catch(Exception e)

@@ -16,12 +16,15 @@ namespace XnfoTests
 			Loader loader = new Loader();
 
 			Assert.Equal( "Alpha", loader.FromFile( xnfo ).demo.name );
+			Unlocked( xnfo );
 			Assert.Equal( "bogus", loader.TrashedElements[ 0 ].Element.Name );
 			Assert.Equal( "odd", loader.TrashedAttributes[ 0 ].Attr.Name );
 			Assert.Equal( "Alpha", loader.FromFile( Zip( dir, "a.zip", "readme.txt", "x", "in/a.xnfo", Doc( Demo( "Alpha", "" ) ) ) ).demo.name );
 			Assert.Null( loader.TrashedElements );
+			Unlocked( Path.Combine( dir, "a.zip" ) );
 			Assert.Equal( "Alpha", loader.FromStream( File.OpenRead( xnfo ) ).demo.name );
 			Assert.Throws<XnfoException>( () => loader.FromFile( Zip( dir, "none.zip", "readme.txt", "x" ) ) );
+			Unlocked( Path.Combine( dir, "none.zip" ) );
 		}
 
 		[Fact]
@@ -47,6 +50,8 @@ namespace XnfoTests
 
 			validator.Validate( Write( dir, "a.xnfo", good ) );
 			validator.Validate( Zip( dir, "a.ZIP", "a.xnfo", good, "b.xnfo", good, "bad.txt", "<x" ) );
+			Unlocked( Path.Combine( dir, "a.xnfo" ) );
+			Unlocked( Path.Combine( dir, "a.ZIP" ) );
 			validator.ValidateXnfo( new MemoryStream( System.Text.Encoding.UTF8.GetBytes( good ) ) );
 		}
 
@@ -70,6 +75,7 @@ namespace XnfoTests
 			e = Assert.Throws<XnfoException>( () => new Validator().Validate( Zip( dir, "a.zip", "in/a.xnfo", text ) ) );
 			Assert.Contains( "Invalid Xnfo Entry : in/a.xnfo", e.FullMessage );
 			Assert.Contains( cause, e.FullMessage );
+			Unlocked( Path.Combine( dir, "a.zip" ) );
 		}
 
 		[Fact]
@@ -88,6 +94,10 @@ namespace XnfoTests
 			Assert.Equal( "name : Alpha\nauthor : Pipidemic\nplatform : Windows\ncompo category : Compo Demo\nHello crowd\n", formatter.FirstShownGeneral( doc ) );
 			Assert.Equal( formatter.FirstShownGeneral( doc ) + "full credits :\nCoder\ngreetings :\nFriends\nmessages :\n from : us to : you\nhi\n", formatter.FirstShownComplete( doc ) );
 			Assert.Equal( "Unable to format", formatter.FirstShownGeneral( new XnfoDocument() ) );
+			doc.demo.authors = null;
+			Assert.Equal( "alpha", formatter.GetName( doc ) );
+			doc.demo.name = null;
+			Assert.Equal( "", formatter.GetName( doc ) );
 		}
 
 		[Fact]
@@ -114,6 +124,28 @@ namespace XnfoTests
 			extractor.ExtractArchive( "prod", zip );
 			Assert.True( File.Exists( Path.Combine( target, "readme.txt" ) ) );
 			Assert.Throws<XnfoException>( () => extractor.GetExtractedFilename( "prod", zip, "none.exe" ) );
+			Unlocked( zip );
+		}
+
+		[Fact]
+		public void Extract_AnEntryThatCannotBeReadLeavesNoFileOpen()
+		{
+			string dir = NewDir();
+			string zip = Path.Combine( dir, "locked.zip" );
+			using ( ICSharpCode.SharpZipLib.Zip.ZipOutputStream output = new ICSharpCode.SharpZipLib.Zip.ZipOutputStream( File.Create( zip ) ) )
+			{
+				output.Password = "secret";
+				output.PutNextEntry( new ICSharpCode.SharpZipLib.Zip.ZipEntry( "run.exe" ) );
+				output.WriteByte( 1 );
+			}
+			Extractor extractor = new Extractor();
+			extractor.SetExtractDirectory( dir );
+
+			Assert.Throws<XnfoException>( () => extractor.ExtractArchive( "all", zip ) );
+			Assert.Throws<XnfoException>( () => extractor.ExtractFiles( "some", zip, new string[] { "run.exe" } ) );
+			Unlocked( Path.Combine( dir, "Xnfo - all", "run.exe" ) );
+			Unlocked( Path.Combine( dir, "Xnfo - some", "run.exe" ) );
+			Unlocked( zip );
 		}
 
 		[Fact]
@@ -128,6 +160,7 @@ namespace XnfoTests
 			Assert.Throws<XnfoException>( () => extractor.ExtractFiles( "prod", zip, new string[] { "evil.exe" } ) );
 			Assert.Throws<XnfoException>( () => extractor.GetExtractedFilename( "prod", zip, "evil.exe" ) );
 			Assert.False( File.Exists( Path.Combine( dir, "evil.exe" ) ) );
+			Unlocked( zip );
 		}
 	}
 }

@@ -70,6 +70,14 @@ namespace XnfoTests
 			return path;
 		}
 
+		/// <summary>
+		/// Throws while the file is still open in this process.
+		/// </summary>
+		public static void Unlocked( string path )
+		{
+			File.Open( path, FileMode.Open, FileAccess.ReadWrite, FileShare.None ).Close();
+		}
+
 		public static byte[] Picture()
 		{
 			using ( System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap( 4, 4 ) )
