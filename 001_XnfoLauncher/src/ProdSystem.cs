@@ -71,7 +71,7 @@ namespace XnfoLauncher
 			{
 				string[] prod_filenames =  System.IO.Directory.GetFiles(xnfosource);
 				int offset=0;
-				int increment = 100/prod_filenames.Length;
+				int increment = 100/Math.Max(1, prod_filenames.Length);
 
 				foreach (string fn in prod_filenames)
 				{
@@ -123,7 +123,7 @@ namespace XnfoLauncher
 			{
 				_title = doc.demoshow.title;
 				int offset=0;
-				int increment = 100/doc.demoshow.list.Length;
+				int increment = 100/Math.Max(1, doc.demoshow.list.Length);
 
 				foreach (Entry entry in doc.demoshow.list)
 				{
@@ -372,7 +372,8 @@ namespace XnfoLauncher
 
 		public void Run()
 		{
-			_current.Run();
+			if (_current != null)
+				_current.Run();
 		}
 
 

@@ -27,8 +27,9 @@ namespace XnfoLauncher
 		// extractor slave
 		public	ArrayList		_screen_fname=null;
 
-		// this is used as direct reference to the extracted screenshots.
-		public ArrayList		_screenshots=new ArrayList();	
+		// this is used as direct reference to the extracted screenshots; the loader thread fills it
+		// while the viewer reads it, so every call is synchronized.
+		public ArrayList		_screenshots=ArrayList.Synchronized(new ArrayList());	
 
 		public Prod(XnfoDocument	doc, 
 			string			archive,
@@ -162,6 +163,14 @@ namespace XnfoLauncher
 				{
 					string[] filenames = _extractor.ExtractFiles(_prodname, _archive, names);
 
+					// Every name comes out of the archive again, so the ones loaded above go first.
+					lock (_screenshots.SyncRoot)
+					{
+						foreach(Texture t in _screenshots)
+							t.Dispose();
+						_screenshots.Clear();
+					}
+
 					foreach(string fn in filenames)
 					{
 						Texture	t = Microsoft.DirectX.Direct3D.TextureLoader.FromFile(_thread_device, fn);
@@ -186,7 +195,8 @@ namespace XnfoLauncher
 
 			string[] names = GetScreenshots(_doc);
 
-			if ( _screenshots.Count > 0 || names.Length == 0 ) 
+			// A loader thread still at work is not started twice.
+			if ( _screenshots.Count > 0 || names.Length == 0 || (_thread != null && _thread.IsAlive) ) 
 			{
 				return;
 			}
@@ -197,7 +207,13 @@ namespace XnfoLauncher
 				return;
 			}
 
-			_thread = new Thread(new ThreadStart(ThreadLoadScreenShots));
+			// A failure on the loader thread leaves the prod without screenshots; it would end the
+			// program there.
+			_thread = new Thread(new ThreadStart(delegate()
+			{
+				try { ThreadLoadScreenShots(); }
+				catch (System.Exception) {}
+			}));
 			_thread.Start();
 		}
 
@@ -217,6 +233,7 @@ namespace XnfoLauncher
 				if (_thread.IsAlive==true)
 				{
 					_thread.Abort();
+					_thread.Join();
 				}
 			}
 

@@ -11,7 +11,7 @@ public class XnfoRes
     
     /// <summary>
     /// Returns a read-only stream over the first embedded resource whose key ends the given name;
-    /// key "logo.bmp" matches "data/logo.bmp".
+    /// key "logo.bmp" matches "data/logo.bmp". Null when no key does.
     /// </summary>
     public static Stream GetFileStream(string filename)
     {
@@ -25,10 +25,12 @@ public class XnfoRes
 	while (i.MoveNext())
 	{
 	    if (filename.EndsWith((string)i.Key))
-		    break;
+	    {
+		byte[] buffer = (byte[]) i.Value;
+		return new MemoryStream(buffer,0,buffer.Length,false,false);
+	    }
 	}
-	byte[] buffer = (byte[]) i.Value;
-	return new MemoryStream(buffer,0,buffer.Length,false,false);
+	return null;
     }
 };
 

@@ -239,6 +239,7 @@ public class Setup : System.Windows.Forms.Form
 		catch (Xnfo.Model.XnfoException e)
 		{
 		    popup.Dispose();
+		    view.Dispose();
 		    MessageBox.Show("Cannot load files :\n"+e.FullMessage+"\nStack :\n"+e.StackTrace,"Error");
 		    // A load error returns to the dialog so another showcase can be picked.
 		    continue;

@@ -107,7 +107,7 @@ public class Viewer : System.Windows.Forms.Form
 	}
 	catch (DirectXException e)
 	{
-	    throw new Exception("Viewer::InitializeGraphics Failed",e);
+	    throw new DirectXException("Viewer::InitializeGraphics Failed",e);
 	}
 
 	return true;
@@ -153,8 +153,13 @@ public class Viewer : System.Windows.Forms.Form
 	    }
 	    catch ( DeviceNotResetException )
 	    {
-		// Can now reset the device, so reset it and 
+		// Can now reset the device, so release what lives in the default pool, reset it and
 		// Restore stateor the device as required.
+		_glow.Destroy();
+		_flag.Destroy();
+		_rect2d.Dispose();
+		_d3dfont.Dispose();
+		_d3dfont_title.Dispose();
 		_device.Reset(new PresentParameters[] { _device.PresentationParameters});
 		// Rebuilds scene, effects, fonts, quad buffer and cameras, so the chosen camera starts
 		// over after a reset.

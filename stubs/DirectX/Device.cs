@@ -74,7 +74,7 @@ namespace Microsoft.DirectX.Direct3D
 	public class TextureStates
 	{
 		public TextureOperation ColorOperation, AlphaOperation;
-		public TextureArgument ColorArgument0;
+		public TextureArgument ColorArgument1;
 	}
 
 	public class Device : IDisposable

@@ -9,6 +9,7 @@ namespace Microsoft.DirectX
 	{
 		public DirectXException() {}
 		public DirectXException( string message ) : base( message ) {}
+		public DirectXException( string message, Exception inner ) : base( message, inner ) {}
 	}
 
 	public class DXHelp

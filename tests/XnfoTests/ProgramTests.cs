@@ -62,6 +62,22 @@ namespace XnfoTests
 		}
 
 		[Fact]
+		public void Launch_AnEmptyShowcaseShowsItsTitleOnly()
+		{
+			string path = Write( NewDir(), "empty.demoshow.xnfo", Doc( "<demoshow title=\"Empty\"><list></list></demoshow>" ) );
+			ProdSystem prodsys = Load( path, NewDir(), NewDir(), false );
+			KeyViewer view = Show( prodsys );
+
+			view.Press( ' ' );
+			view.Press( ' ' );
+			view.Press( '\r' );
+
+			Assert.Equal( "Empty", prodsys.GetTitle() );
+			Assert.Equal( "<no prod>", prodsys.GetProdText() );
+			view.Close();
+		}
+
+		[Fact]
 		public void Setup_SavesTheOptionsAndReadsThemBack()
 		{
 			Setup setup = new Setup();
@@ -90,6 +106,7 @@ namespace XnfoTests
 			KeyViewer view = Show( prodsys );
 			object cameras = Field( view, "_camsys" );
 			int camera = (int)Field( cameras, "_offset" );
+			Assert.False( new XnfoLauncher.Scene.Scene().Load( null, "none.scene" ) );
 
 			Assert.Equal( "ShowTitle", Field( view, "_mode" ).ToString() );
 			view.Press( ' ' );
@@ -156,6 +173,7 @@ namespace XnfoTests
 			Assert.Contains( " - pipidemic - beta\n", list );
 			Assert.StartsWith( "name : Beta", Load( Path.Combine( dir, "beta.xnfo" ), dir, NewDir(), false ).GetProdText() );
 			Assert.StartsWith( "name : Alpha", Load( Path.Combine( dir, "alpha.zip" ), dir, NewDir(), false ).GetProdText() );
+			Assert.Equal( "<no title>\n\n", Load( NewDir(), dir, NewDir(), false ).GetPlaylist() );
 		}
 
 		[Fact]

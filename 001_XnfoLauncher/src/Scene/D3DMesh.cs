@@ -118,7 +118,7 @@ namespace XnfoLauncher.Scene
 		{
 			device.SetStreamSource(0,_vb,0,DXHelp.GetTypeSize(typeof(CustomVertex.PositionNormalTextured)));
 			device.VertexFormat = CustomVertex.PositionNormalTextured.Format;
-			device.DrawPrimitives(PrimitiveType.TriangleList, 0, _faces.Length ); 
+			device.DrawPrimitives(PrimitiveType.TriangleList, 0, _faces.Length/3 ); 
 		}
 
 		public void DisplayEdge(Device device)
@@ -137,7 +137,7 @@ namespace XnfoLauncher.Scene
 
 			device.SetStreamSource(0,_vb,0,DXHelp.GetTypeSize(typeof(CustomVertex.PositionNormalTextured)));
 			device.VertexFormat = CustomVertex.PositionNormalTextured.Format;
-			device.DrawPrimitives(PrimitiveType.TriangleList, 0, _faces.Length ); 
+			device.DrawPrimitives(PrimitiveType.TriangleList, 0, _faces.Length/3 ); 
 		}
 
 		public void CreateD3DBuffer(Device device)

@@ -44,6 +44,7 @@ namespace XnfoLauncher.Scene
 				{
 					return ;
 				}
+				Destroy(); // the buffers made before the failure
             }
             catch (System.Exception exp)
             {

@@ -150,7 +150,13 @@ namespace XnfoLauncher.Scene
 			old_render = device.GetRenderTarget(0);
 			old_depth = device.DepthStencilSurface ;
 			if(!_render_ok)
+			{
+				old_render.Dispose();
+				old_depth.Dispose();
 				return ;
+			}
+			Surface glow_level_1 = _glow_surface_1.GetSurfaceLevel(0);
+			Surface glow_level_2 = _glow_surface_2.GetSurfaceLevel(0);
 			for(int i=0;i<4;i++)
 			{
 				device.SamplerState[i].AddressU = TextureAddress.Clamp;
@@ -161,7 +167,7 @@ namespace XnfoLauncher.Scene
 			}
 			  //////////////////////
              /// firstly generate
-            device.SetRenderTarget(0,_glow_surface_1.GetSurfaceLevel(0));
+            device.SetRenderTarget(0,glow_level_1);
 			device.DepthStencilSurface = _glow_depth;
 			device.Clear(ClearFlags.ZBuffer | ClearFlags.Target, Color.Black , 1.0f, 1);
 			// The glow source holds only what DisplayEdge draws, on a black background.
@@ -178,7 +184,7 @@ namespace XnfoLauncher.Scene
 			// The same full-screen quad and matrix are used for every blur draw.
 			device.SetVertexShaderConstant(0,_full_coverage_matrix);
           
-			device.SetRenderTarget(0,_glow_surface_2.GetSurfaceLevel(0));
+			device.SetRenderTarget(0,glow_level_2);
 			device.SetStreamSource(0,_quad,0,DXHelp.GetTypeSize(typeof(CustomVertex.PositionTextured)));
 			
 			device.RenderState.AlphaBlendEnable = false;
@@ -227,7 +233,7 @@ namespace XnfoLauncher.Scene
 			device.SetTexture(2,null);
 			device.SetTexture(3,null);
 			// second pass
-            device.SetRenderTarget(0,_glow_surface_1.GetSurfaceLevel(0));
+            device.SetRenderTarget(0,glow_level_1);
 			device.SetTexture(0,_glow_surface_2);
 			device.SetTexture(1,_glow_surface_2);
 			device.SetTexture(2,_glow_surface_2);
@@ -261,6 +267,11 @@ namespace XnfoLauncher.Scene
 			device.PixelShader = null;
 			device.SetRenderTarget(0,old_render);
 			device.DepthStencilSurface = old_depth;
+			// The surfaces asked for above are let go once the device holds them no more.
+			old_render.Dispose();
+			old_depth.Dispose();
+			glow_level_1.Dispose();
+			glow_level_2.Dispose();
 			// Composite: the blurred texture is added over the restored back buffer, using the
 			// additive blend set above.
 			device.SetTexture(0,_glow_surface_1);
@@ -269,7 +280,7 @@ namespace XnfoLauncher.Scene
 			device.SetVertexShaderConstant(0,_full_coverage_matrix);
 			device.SetVertexShaderConstant(4,_mapping);
 			device.TextureState[0].ColorOperation = TextureOperation.SelectArg1;
-			device.TextureState[0].ColorArgument0 = TextureArgument.Texture;
+			device.TextureState[0].ColorArgument1 = TextureArgument.Texture;
 			device.TextureState[0].AlphaOperation = TextureOperation.Disable;
 			device.TextureState[1].ColorOperation = TextureOperation.Disable;
 			device.DrawPrimitives(PrimitiveType.TriangleFan,0,2);

@@ -27,7 +27,7 @@ namespace XnfoLauncher.Scene
 		System.Random rnd = new System.Random();
 		/// <summary>
 		/// If the buffer cannot be created the error is shown and _particules stays null, so Update
-		/// will fail.
+		/// draws nothing.
 		/// </summary>
 		public EffectParticule(Device device,int num_particule)
 		{
@@ -65,6 +65,8 @@ namespace XnfoLauncher.Scene
 		/// </summary>
 		public void Update(Device device)
 		{
+			if (_particules == null)
+				return;
 			CustomVertex.PositionColored[] vertex_cube;
 			vertex_cube = (CustomVertex.PositionColored[]) _vb_particule.Lock(0,LockFlags.None);
 			for(int i=0;i<_num_particule;i++)
