@@ -221,8 +221,10 @@ namespace XnfoLauncher
 		{
 			string[] names = GetScreenshots(_doc);
 			_screen_fname =  new ArrayList();
-			_screen_fname.AddRange(
-				_extractor.ExtractFiles(_prodname, _archive, names));
+			// A prod unpacked in the archive directory has no archive; its screenshots lie there.
+			if (File.Exists(_archive))
+				_screen_fname.AddRange(
+					_extractor.ExtractFiles(_prodname, _archive, names));
 		}
 		
 		public void ReleaseScreenshots()

@@ -78,6 +78,20 @@ namespace XnfoTests
 		}
 
 		[Fact]
+		public void Launch_AnUnpackedProdShowsTheScreenshotBesideIt()
+		{
+			string dir = NewDir();
+			File.WriteAllBytes( Path.Combine( dir, "P.png" ), Picture() );
+			Write( dir, "P.exe", "run" );
+			ProdSystem prodsys = Load( Write( dir, "p.xnfo", Prod( "P" ) ), dir, NewDir(), false );
+
+			prodsys.ExtractScreenshots();
+			Show( prodsys ).Close();
+
+			Assert.Single( prodsys.GetScreenshots() );
+		}
+
+		[Fact]
 		public void Setup_SavesTheOptionsAndReadsThemBack()
 		{
 			Setup setup = new Setup();

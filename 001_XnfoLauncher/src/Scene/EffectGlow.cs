@@ -267,7 +267,7 @@ namespace XnfoLauncher.Scene
 			device.PixelShader = null;
 			device.SetRenderTarget(0,old_render);
 			device.DepthStencilSurface = old_depth;
-			// The surfaces asked for above are let go once the device holds them no more.
+			// The references taken above are released; the device keeps its own to the restored surfaces.
 			old_render.Dispose();
 			old_depth.Dispose();
 			glow_level_1.Dispose();
