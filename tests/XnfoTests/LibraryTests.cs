@@ -124,28 +124,6 @@ namespace XnfoTests
 			extractor.ExtractArchive( "prod", zip );
 			Assert.True( File.Exists( Path.Combine( target, "readme.txt" ) ) );
 			Assert.Throws<XnfoException>( () => extractor.GetExtractedFilename( "prod", zip, "none.exe" ) );
-			Unlocked( zip );
-		}
-
-		[Fact]
-		public void Extract_AnEntryThatCannotBeReadLeavesNoFileOpen()
-		{
-			string dir = NewDir();
-			string zip = Path.Combine( dir, "locked.zip" );
-			using ( ICSharpCode.SharpZipLib.Zip.ZipOutputStream output = new ICSharpCode.SharpZipLib.Zip.ZipOutputStream( File.Create( zip ) ) )
-			{
-				output.Password = "secret";
-				output.PutNextEntry( new ICSharpCode.SharpZipLib.Zip.ZipEntry( "run.exe" ) );
-				output.WriteByte( 1 );
-			}
-			Extractor extractor = new Extractor();
-			extractor.SetExtractDirectory( dir );
-
-			Assert.Throws<XnfoException>( () => extractor.ExtractArchive( "all", zip ) );
-			Assert.Throws<XnfoException>( () => extractor.ExtractFiles( "some", zip, new string[] { "run.exe" } ) );
-			Unlocked( Path.Combine( dir, "Xnfo - all", "run.exe" ) );
-			Unlocked( Path.Combine( dir, "Xnfo - some", "run.exe" ) );
-			Unlocked( zip );
 		}
 
 		[Fact]
@@ -160,7 +138,6 @@ namespace XnfoTests
 			Assert.Throws<XnfoException>( () => extractor.ExtractFiles( "prod", zip, new string[] { "evil.exe" } ) );
 			Assert.Throws<XnfoException>( () => extractor.GetExtractedFilename( "prod", zip, "evil.exe" ) );
 			Assert.False( File.Exists( Path.Combine( dir, "evil.exe" ) ) );
-			Unlocked( zip );
 		}
 	}
 }

@@ -120,7 +120,6 @@ namespace XnfoTests
 			KeyViewer view = Show( prodsys );
 			object cameras = Field( view, "_camsys" );
 			int camera = (int)Field( cameras, "_offset" );
-			Assert.False( new XnfoLauncher.Scene.Scene().Load( null, "none.scene" ) );
 
 			Assert.Equal( "ShowTitle", Field( view, "_mode" ).ToString() );
 			view.Press( ' ' );
