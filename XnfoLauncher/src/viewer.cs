@@ -33,7 +33,7 @@ public class Viewer : System.Windows.Forms.Form
     public bool _fullscreen;
     
     protected Microsoft.DirectX.Direct3D.PresentParameters presentParams;
-    private CameraSytem _camsys = null;
+    private CameraSystem _camsys = null;
     private ProdSystem _prodsys = null;
     private bool _device_lost = false;
     private DisplayMode _mode;
@@ -427,7 +427,7 @@ public class Viewer : System.Windows.Forms.Form
 	_flag = new EffectFlag(_device, "../../data/flag.bmp", 20,20);
 
 
-	_camsys = new CameraSytem();
+	_camsys = new CameraSystem();
 
 	_camsys.AddCamera(new Camera(new Vector3(21.0f, 15.0f,0.0f),
 				     new Vector3(0.0f,0.0f,0.0f), 0.0f));

@@ -4,7 +4,7 @@ using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
 
 namespace XnfoLauncher.Scene {
-	public class CameraSytem {
+	public class CameraSystem {
 		protected ArrayList _cameras = new ArrayList();
 		protected Camera _cam = new Camera();
 		protected Camera _target = null;
@@ -12,7 +12,7 @@ namespace XnfoLauncher.Scene {
 		protected int _offset = -1;
 		protected float _angle = 0;
 
-		public CameraSytem() {
+		public CameraSystem() {
 			AddCamera( new Camera( new Vector3( 20, 0, 0 ), 
 				new Vector3( 0, 0, 0 ), 0 ) );
 			ChangeCamera();
