@@ -50,8 +50,8 @@ namespace XnfoLauncher.Scene {
 
 			// Exponential approach: each call closes about 10% of the remaining gap, so after 10
 			// calls roughly 35% of the distance is left. The weights sum to 1.
-			_cam._eye = _cam._eye * 0.9f + _target._eye * 0.100000024f;
-			_cam._at = _cam._at * 0.9f + _target._at * 0.100000024f;
+			_cam._eye = _cam._eye * 0.9f + _target._eye * ( 1 - 0.9f );
+			_cam._at = _cam._at * 0.9f + _target._at * ( 1 - 0.9f );
 
 			Matrix viewMatrix = Matrix.LookAtLH(_cam._eye + tmp,  _cam._at, new Vector3( 0, 1, 0 ) );
 			dev.Transform.View = viewMatrix;
