@@ -117,7 +117,7 @@ public class Setup : System.Windows.Forms.Form
         this.listDemoshow.Name = "listDemoshow";
         this.listDemoshow.Size = new System.Drawing.Size(336, 95);
         this.listDemoshow.TabIndex = 12;
-	this.listDemoshow.DoubleClick += new System.EventHandler(this.listDemoshow_SelectedIndexChanged);
+	this.listDemoshow.DoubleClick += new System.EventHandler(this.listDemoshow_DoubleClick);
 	// 
         // lblHelp
         // 
@@ -307,9 +307,9 @@ public class Setup : System.Windows.Forms.Form
     }
 
     /// <summary>
-    /// Wired to DoubleClick despite its name: double-clicking a showcase acts like Launch.
+    /// Double-clicking a showcase acts like Launch.
     /// </summary>
-    private void listDemoshow_SelectedIndexChanged(object sender, System.EventArgs e)
+    private void listDemoshow_DoubleClick(object sender, System.EventArgs e)
     {
 	this.DialogResult = DialogResult.OK;
 	this.Close();
