@@ -201,7 +201,7 @@ namespace XnfoLauncher
 		public void LoadResults(string filename)
 		{
 			_validator.Validate(filename);
-			_doc = (XnfoDocument)_loader.FromFile(filename);
+			_doc = _loader.FromFile(filename);
 
 			if (_doc==null)
 			{

@@ -104,7 +104,7 @@ namespace XnfoLauncher.Scene
 				_faces[i] = (int)imp.read_uint();
 			}
 
-			int ecount = (int) imp.read_int();
+			int ecount = imp.read_int();
 			_edges = new int [ecount];
 
 			for (int j=0; j<ecount; j++)

@@ -36,7 +36,7 @@ namespace XnfoLauncher.Scene
 		/// </summary>
 		protected void CreateGaussianBlur()
 		{
-			float curve_amplitude = (float)(_gaussian_size - 1.0f) / 2.0f;
+			float curve_amplitude = (_gaussian_size - 1.0f) / 2.0f;
 			// Rounds the tap count up to a multiple of 4, because EffectGlow draws 4 taps per
 			// quad. Example: 27 rounds up to 28.
 			int pad = _gaussian_size % 4;

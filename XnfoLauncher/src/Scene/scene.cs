@@ -53,7 +53,7 @@ namespace XnfoLauncher.Scene
 
 		public int LoadChunks (Device device, Importer imp)
 		{
-			int chunk_id = (int) imp.read_int();
+			int chunk_id = imp.read_int();
 			string name = imp.read_string();
 		
 			switch (chunk_id)
@@ -126,9 +126,9 @@ namespace XnfoLauncher.Scene
 
 			int mat;
 
-			mat=(int)imp.read_int();			// reading number the number of material names
+			mat=imp.read_int();			// reading number the number of material names
 		
-			_materials.Capacity = (int) mat;
+			_materials.Capacity = mat;
 			int i;
 			for (i=0; i<_materials.Capacity; i++)   // read the material names
 			{
