@@ -84,8 +84,6 @@ namespace Xnfo {
 		}
 			
 		public XnfoDocument FromStream( Stream stream ) {
-			XnfoDocument result = null;
-			
 			_unknown_atts.Clear();
 			_unknown_elms.Clear();
 
@@ -96,9 +94,7 @@ namespace Xnfo {
 			System.Xml.XmlTextReader r = new System.Xml.XmlTextReader( stream );
 			r.XmlResolver = null;
 			
-			result = s.Deserialize( r ) as XnfoDocument;
-
-			return result;
+			return s.Deserialize( r ) as XnfoDocument;
 		}
 
 		protected void OnUnknownElement( object sender, XmlElementEventArgs e ) {

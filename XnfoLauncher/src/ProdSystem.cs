@@ -214,8 +214,7 @@ namespace XnfoLauncher
 			}
 
         
-			Results results =  _doc.results;                
-			_title = results.party.name + " Results";
+			_title = _doc.results.party.name + " Results";
 		}
 
 		public string GetEntries(int level)

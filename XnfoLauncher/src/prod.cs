@@ -355,7 +355,8 @@ namespace XnfoLauncher
 						throw new XnfoException("No archive : " + _archive+ " found.");
 					}
 
-					string filename = _extractor.GetExtractedFilename(_prodname, _archive, GetRun());
+					// Throws when the archive holds no run file.
+					_extractor.GetExtractedFilename(_prodname, _archive, GetRun());
 				}
 			}
 			catch(System.Exception e)
