@@ -239,7 +239,7 @@ namespace XnfoLauncher
 
 			if (level >= 1)
 			{
-				int c = Math.Min(4-level, compo.entries.Length);
+				int c = Math.Min(MaxLevels-level, compo.entries.Length);
 				for (int j=0; j<c; j++)
 				{
 					list += "\n" ;

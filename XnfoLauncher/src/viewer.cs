@@ -39,7 +39,8 @@ public class Viewer : System.Windows.Forms.Form
     private DisplayMode _mode;
     private bool _show_screenshots = false;
     /// <summary>
-    /// Results level passed to GetEntries; the '+' and '-' keys keep it between 0 and 4.
+    /// Results level passed to GetEntries; the '+' and '-' keys keep it between 0 and
+    /// ProdSystem.MaxLevels.
     /// </summary>
     private int _level = 0;
     /// <summary>
@@ -323,8 +324,8 @@ public class Viewer : System.Windows.Forms.Form
 		break;
 	    case '+': 
 		_level++;
-		if (_level > 4)
-		    _level = 4;
+		if (_level > ProdSystem.MaxLevels)
+		    _level = ProdSystem.MaxLevels;
 		break;
 	    case '-':
 		_level--;
