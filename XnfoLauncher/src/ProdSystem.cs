@@ -4,7 +4,6 @@ using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D; 
 using Device=Microsoft.DirectX.Direct3D.Device;
 
-using System.Windows.Forms ;
 using System.Collections;
 using System.IO;
 using System.Windows.Forms;		// Message Box
