@@ -8,7 +8,7 @@ using Device=Microsoft.DirectX.Direct3D.Device;
 
 namespace XnfoLauncher.Scene
 {
-	public partial class D3DMesh
+	public class D3DMesh
 	{
 		protected Vector2[] _mapping;
 		protected Vector3[] _vertices;

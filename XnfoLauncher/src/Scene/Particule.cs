@@ -19,7 +19,7 @@ namespace XnfoLauncher.Scene
 		public int _lifetime;
 		public Particule(){}
 	}
-	public partial class EffectParticule
+	public class EffectParticule
 	{
 	    VertexBuffer _vb_particule;
 		int _num_particule;
