@@ -55,7 +55,7 @@ namespace XnfoLauncher
 			}
 		}
 
-		public string[] GetScreenshots(XnfoDocument doc)
+		public string[] GetScreenshotNames(XnfoDocument doc)
 		{
 			Screenshot[] ssdoc = null;
 
@@ -123,7 +123,7 @@ namespace XnfoLauncher
 
 		private void ThreadLoadScreenShots()
 		{
-			string[] names = GetScreenshots(_doc);
+			string[] names = GetScreenshotNames(_doc);
 
 			if ((_screenshots.Count == names.Length) || names.Length==0)
 			{
@@ -193,7 +193,7 @@ namespace XnfoLauncher
 		{	
 			_thread_device = dev;
 
-			string[] names = GetScreenshots(_doc);
+			string[] names = GetScreenshotNames(_doc);
 
 			// A loader thread still at work is not started twice.
 			if ( _screenshots.Count > 0 || names.Length == 0 || (_thread != null && _thread.IsAlive) ) 
@@ -219,7 +219,7 @@ namespace XnfoLauncher
 
 		public void ExtractScreenshots()
 		{
-			string[] names = GetScreenshots(_doc);
+			string[] names = GetScreenshotNames(_doc);
 			_screen_fname =  new ArrayList();
 			// A prod unpacked in the archive directory has no archive; its screenshots lie there.
 			if (File.Exists(_archive))
