@@ -115,8 +115,8 @@ namespace XnfoLauncher.Scene
         public void CreateFlagVertexBuffer(Device device ,int size_x,int size_y)
         {
             float x,y,xx,yy,u,v;
-            CustomVertex.PositionNormalTextured[] vertex_cube;
-            vertex_cube = (CustomVertex.PositionNormalTextured[]) _vb_flag.Lock(0,LockFlags.None);
+            CustomVertex.PositionNormalTextured[] verts;
+            verts = (CustomVertex.PositionNormalTextured[]) _vb_flag.Lock(0,LockFlags.None);
             xx = 1.0f / size_x;
             yy = 1.0f / size_y;
             y = -0.5f;
@@ -128,14 +128,14 @@ namespace XnfoLauncher.Scene
                 u = 1.0f;
                 for(int j=0;j<=size_x;j++)
                 {
-                    vertex_cube[index].SetPosition(new Vector3(0,3 + x * _scale,y * _scale));
-                    vertex_cube[index].SetNormal(new Vector3(0,0,1));
+                    verts[index].SetPosition(new Vector3(0,3 + x * _scale,y * _scale));
+                    verts[index].SetNormal(new Vector3(0,0,1));
                     // Tu follows the row (v) and Tv the column (u, counting down from 1), so the
                     // texture is turned relative to the grid.
-                    vertex_cube[index].Tu = v;
-                    vertex_cube[index].Tv = u;
+                    verts[index].Tu = v;
+                    verts[index].Tv = u;
 					// Previous position equals the current one, so the cloth starts at rest.
-					_constraint_system._old_pos[index] = vertex_cube[index];
+					_constraint_system._old_pos[index] = verts[index];
 					
                     u-=xx;
                     x+=xx;

@@ -67,8 +67,8 @@ namespace XnfoLauncher.Scene
 		{
 			if (_particules == null)
 				return;
-			CustomVertex.PositionColored[] vertex_cube;
-			vertex_cube = (CustomVertex.PositionColored[]) _vb_particule.Lock(0,LockFlags.None);
+			CustomVertex.PositionColored[] verts;
+			verts = (CustomVertex.PositionColored[]) _vb_particule.Lock(0,LockFlags.None);
 			for(int i=0;i<_num_particule;i++)
 			{
 				_particules[i]._pos += _particules[i]._dir;
@@ -77,8 +77,8 @@ namespace XnfoLauncher.Scene
 				// never respawns.
 				if(_particules[i]._lifetime == 0)
 					InitParticule(i);
-				vertex_cube[i].SetPosition(_particules[i]._pos);
-				vertex_cube[i].Color = _particules[i]._color.ToArgb();
+				verts[i].SetPosition(_particules[i]._pos);
+				verts[i].Color = _particules[i]._color.ToArgb();
 			}
 			_vb_particule.Unlock();
 			device.Transform.World = Matrix.Identity;
