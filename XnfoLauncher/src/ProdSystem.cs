@@ -48,7 +48,7 @@ namespace XnfoLauncher
 		@param archdir is the directory which contains the archives as specified in the xnfo file
 		@param extractdir directory in which the extracted files will be put
 		@param extract_start says to extract all files at start, or only what is needed
-		@param mode is either Slideshow or Playlist, it tells the prod system how to show prods.
+		@param mode is a PlayMode, it tells the prod system how to show prods.
 		@param gp is a delegate to give progress info to the caller */
 		public void Load (
 				string xnfosource,

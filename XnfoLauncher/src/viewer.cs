@@ -155,7 +155,7 @@ public class Viewer : System.Windows.Forms.Form
 	    catch ( DeviceNotResetException )
 	    {
 		// Can now reset the device, so release what lives in the default pool, reset it and
-		// Restore stateor the device as required.
+		// restore the device state as required.
 		_glow.Destroy();
 		_flag.Destroy();
 		_rect2d.Dispose();
